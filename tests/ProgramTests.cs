@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+// The tests set WIN32_PRODUCTS and XDG_DESKTOP_DIR, so they stay in one class and never run in parallel.
+public class ProgramTests
+{
+    private readonly string folder = Directory.CreateTempSubdirectory().FullName;
+    private string Products => Path.Combine(folder, "products.txt");
+    private string Shortcut => Path.Combine(folder, "Infantry Online.lnk");
+
+    private string RunMain(params string[] products)
+    {
+        File.WriteAllLines(Products, products);
+        File.WriteAllText(Shortcut, "");
+        File.SetAttributes(Shortcut, FileAttributes.ReadOnly);
+        Environment.SetEnvironmentVariable("WIN32_PRODUCTS", Products);
+        Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", folder);
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        Assembly.Load("Uninstaller").EntryPoint.Invoke(null, new object[] { new string[0] });
+        return output.ToString();
+    }
+
+    [Fact]
+    public void ListsOnlyTheGamesOlderVersionsAndSkipsABadVersion()
+    {
+        string output = RunMain("Infantry Online\tbeta", "Infantry Online\t1.5", "Infantry Online\t2.0.0.1", "Other Game\t1.0");
+        Assert.StartsWith("Searching for previous versions...\n1.5\nFound previous versions...", output);
+    }
+
+    [Fact]
+    public void UninstallsEachOlderVersion()
+    {
+        RunMain("Infantry Online\t1.0", "Infantry Online\t2.0.0.1", "Other Game\t1.0", "Infantry Online\t2.0.0.0");
+        Assert.Equal(new[] { "Infantry Online\t2.0.0.1", "Other Game\t1.0" }, File.ReadAllLines(Products));
+    }
+
+    [Fact]
+    public void DeletesTheReadOnlyShortcutFromTheDesktop()
+    {
+        RunMain("Infantry Online\t1.0");
+        Assert.False(File.Exists(Shortcut));
+    }
+
+    [Fact]
+    public void DoesNothingWhenNoneIsOlder()
+    {
+        string output = RunMain("Infantry Online\t2.0.0.1");
+        Assert.Contains("No previous versions.. exiting.", output);
+        Assert.True(File.Exists(Shortcut));
+    }
+}
