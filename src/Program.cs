@@ -55,7 +55,12 @@ namespace InfantryOnlineUninstaller
                     catch { }
                 }
             }
-            catch { }
+            catch (Exception e)
+            {
+                // A failed search is not "no previous versions": report it and fail.
+                Console.WriteLine("Searching for previous versions failed: " + e.Message);
+                throw;
+            }
             return programs;
         }
         static void RemovePrograms(List<ManagementObject> programs)

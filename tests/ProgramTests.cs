@@ -31,6 +31,16 @@ public class ProgramTests
     }
 
     [Fact]
+    public void ReportsASearchThatFails()
+    {
+        Environment.SetEnvironmentVariable("WIN32_PRODUCTS", Path.Combine(folder, "missing.txt"));
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        Assert.Throws<TargetInvocationException>(() => Assembly.Load("Uninstaller").EntryPoint.Invoke(null, new object[] { new string[0] }));
+        Assert.DoesNotContain("No previous versions", output.ToString());
+    }
+
+    [Fact]
     public void UninstallsEachOlderVersion()
     {
         RunMain("Infantry Online\t1.0", "Infantry Online\t2.0.0.1", "Other Game\t1.0", "Infantry Online\t2.0.0.0");
