@@ -9,6 +9,7 @@ public class ProgramTests
     private readonly string folder = Directory.CreateTempSubdirectory().FullName;
     private string Products => Path.Combine(folder, "products.txt");
     private string Shortcut => Path.Combine(folder, "Infantry Online.lnk");
+    private readonly StringWriter output = new StringWriter();
 
     private string RunMain(params string[] products)
     {
@@ -17,10 +18,14 @@ public class ProgramTests
         File.SetAttributes(Shortcut, FileAttributes.ReadOnly);
         Environment.SetEnvironmentVariable("WIN32_PRODUCTS", Products);
         Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", folder);
-        StringWriter output = new StringWriter();
+        InvokeMain();
+        return output.ToString();
+    }
+
+    private void InvokeMain()
+    {
         Console.SetOut(output);
         Assembly.Load("Uninstaller").EntryPoint.Invoke(null, new object[] { new string[0] });
-        return output.ToString();
     }
 
     [Fact]
@@ -34,9 +39,7 @@ public class ProgramTests
     public void ReportsASearchThatFails()
     {
         Environment.SetEnvironmentVariable("WIN32_PRODUCTS", Path.Combine(folder, "missing.txt"));
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        Assert.Throws<TargetInvocationException>(() => Assembly.Load("Uninstaller").EntryPoint.Invoke(null, new object[] { new string[0] }));
+        Assert.Throws<TargetInvocationException>(InvokeMain);
         Assert.DoesNotContain("No previous versions", output.ToString());
     }
 
