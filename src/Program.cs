@@ -47,7 +47,7 @@ namespace InfantryOnlineUninstaller
                         if (foundVersion < ourVersion)
                         {
                             if (programs == null)
-                                programs = new List<ManagementObject>(); ;
+                                programs = new List<ManagementObject>();
                             programs.Add(oQueryObj);
                             Console.WriteLine(oQueryObj["Version"].ToString());
                         }
